@@ -29,6 +29,7 @@ namespace GALRILOR.USB
             // This call is required for using window handle, because it creates
             // its own window messaging system to receive notifications.
             this.CreateControl();
+            _notifyHandle = HIDLowLevelInterface.RegisterHIDNotification(this.Handle);
         }
 
         /// <summary>
