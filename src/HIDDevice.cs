@@ -13,7 +13,6 @@ namespace GALRILOR.USB
         readonly HIDCallbackDelegate _callback;
         readonly byte[][] _ring = new byte[64][];
         int _next;
-        // 0 while the device is not attached
         int _reportLength;
 
         public unsafe HIDDevice(ushort vendorId, ushort productId)

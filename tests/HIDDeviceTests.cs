@@ -19,21 +19,23 @@ public class HIDDeviceTests
         var bytes = "";
         var thread = Thread.CurrentThread;
         Action<int> pump = count => SpinWait.SpinUntil(() => { Application.DoEvents(); return events.Count > count; }, 3000);
-        var device = new HIDDevice(0x04D8, 0x003F);
-        device.ConnectionChanged += (sender, e) => events.Add(e.IsConnected ? "connected" : "removed");
-        device.DataRead += data => events.Add(Thread.CurrentThread == thread ? Encoding.ASCII.GetString(data) : "");
-        device.NativeDataRead += data => bytes += (char)*data;
-        File.WriteAllText(folder + "/1111_2222", "");
-        pump(0);
-        Assert.Empty(events);
-        File.WriteAllText(path, "");
-        pump(0);
-        File.AppendAllText(path, "ABCDEFGH12345678");
-        pump(2);
-        File.Delete(path);
-        File.Delete(folder + "/1111_2222");
-        pump(4);
-        Assert.Equal(new[] { "connected", "ABCDEFGH", "12345678", "removed" }, events);
-        Assert.Equal("A1", bytes);
+        using (var device = new HIDDevice(0x04D8, 0x003F))
+        {
+            device.ConnectionChanged += (sender, e) => events.Add(e.IsConnected ? "connected" : "removed");
+            device.DataRead += data => events.Add(Thread.CurrentThread == thread ? Encoding.ASCII.GetString(data) : "");
+            device.NativeDataRead += data => bytes += (char)*data;
+            File.WriteAllText(folder + "/1111_2222", "");
+            pump(0);
+            Assert.Empty(events);
+            File.WriteAllText(path, "");
+            pump(0);
+            File.AppendAllText(path, "ABCDEFGH12345678");
+            pump(2);
+            File.Delete(path);
+            File.Delete(folder + "/1111_2222");
+            pump(4);
+            Assert.Equal(new[] { "connected", "ABCDEFGH", "12345678", "removed" }, events);
+            Assert.Equal("A1", bytes);
+        }
     }
 }
