@@ -24,7 +24,7 @@ namespace GALRILOR.USB
         // constructor
         public unsafe HIDMonitor()
         {
-            _notifyHandle = (void*)0;
+            _notifyHandle = null;
 
             // This call is required for using window handle, because it creates
             // its own window messaging system to receive notifications.
